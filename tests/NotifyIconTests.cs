@@ -36,6 +36,18 @@ namespace NorroRel.Windows.Forms.Tests
 		}
 
 		[Fact]
+		public void NullIconShowsTheDefaultIcon()
+		{
+			using (NotifyIcon notifyIcon = new NotifyIcon())
+			{
+				string[] lines = Tray.Capture(() => notifyIcon.Icon = null);
+
+				Assert.Equal(new Size(16, 16), notifyIcon.Icon.Size);
+				Assert.Equal(new[] { "tray: add/0 icon tip \"\"" }, lines);
+			}
+		}
+
+		[Fact]
 		public void DisposeRemovesOnlyAnIconThatIsShown()
 		{
 			NotifyIcon never = new NotifyIcon();
