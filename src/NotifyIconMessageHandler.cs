@@ -224,7 +224,7 @@ namespace NorroRel.Windows.Forms
 			{
 				if(m.Msg == unchecked((int) WM_TASKBARCREATED))
 				{
-					this.notifyIcon.TaskbarCreated = true;
+					this.notifyIcon.TaskbarCreated = false;
 					this.notifyIcon.UpdateIcon();
 				}
 				base.WndProc(ref m);
