@@ -54,10 +54,10 @@ namespace NorroRel.Windows.Forms
 			GC.SuppressFinalize(this);
 		}
 		/// <summary>
-		/// Overloaded.  Performs to perform the actual cleanup of resources.
+		/// Overridden.  Performs to perform the actual cleanup of resources.
 		/// </summary>
 		/// <param name="disposing"></param>
-		protected virtual void Dispose(bool disposing)
+		protected override void Dispose(bool disposing)
 		{
 			//Check to see if Dispose has already been called.
 			if(!this.IsDisposed)
@@ -70,6 +70,7 @@ namespace NorroRel.Windows.Forms
 					DestroyHandle();
 				}
 			}
+			base.Dispose(disposing);
 		}
 		#endregion
 		#region Destructor

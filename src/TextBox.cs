@@ -23,7 +23,7 @@ namespace NorroRel.Windows.Forms
 		/// <param name="wParam">Message's in-parameter.</param>
 		/// <param name="tip">Message's out-parameter.</param>
 		/// <returns></returns>
-		[DllImport("user32.dll")]
+		[DllImport("user32.dll", SetLastError=true)]
 		private static extern bool SendMessage(HandleRef hWnd, uint msg, IntPtr wParam, ref EDITBALLOONTIP tip);
 		
 		private struct EDITBALLOONTIP
@@ -110,7 +110,7 @@ namespace NorroRel.Windows.Forms
 				//debugging
 				if(!isSuccessAttempt)
 				{
-					IntPtr errorCode = Win32.GetLastError();
+					IntPtr errorCode = (IntPtr) Marshal.GetLastWin32Error();
 					Trace.WriteLine(string.Format("ShowBalloon Error Code: {0}", errorCode));
 				}
 			}

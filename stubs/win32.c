@@ -5,6 +5,7 @@
  * stderr for each change; balloons and posted messages are printed too. Built as libuser32.so,
  * with libshell32.so and libKernel32.so linked to it, so that all three share one state.
  */
+#include <errno.h>
 #include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -57,7 +58,6 @@ typedef struct TrayIcon {
 } TrayIcon;
 
 static TrayIcon *tray;
-static __thread uint32_t lastError;
 
 typedef struct Atom {
 	char *name;
@@ -164,11 +164,11 @@ static void printWide(const uint16_t *s)
 int32_t SendMessage(void *hWnd, uint32_t msg, intptr_t wParam, const EDITBALLOONTIP *tip)
 {
 	if (msg != EM_SHOWBALLOONTIP) {
-		lastError = ERROR_NOT_SUPPORTED;
+		errno = ERROR_NOT_SUPPORTED;
 		return 0;
 	}
 	if (!tip || tip->cbStruct != sizeof *tip) {
-		lastError = ERROR_INVALID_PARAMETER;
+		errno = ERROR_INVALID_PARAMETER;
 		return 0;
 	}
 	fprintf(stderr, "edit balloon %p title \"", hWnd);
@@ -185,7 +185,8 @@ int32_t PostMessage(void *hWnd, int32_t msg, intptr_t wParam, intptr_t lParam)
 	return 1;
 }
 
+/* The thread's last error is errno, which Mono also saves after a SetLastError call. */
 intptr_t GetLastError(void)
 {
-	return lastError;
+	return errno;
 }
