@@ -14,4 +14,3 @@ example: $(STUB)
 $(STUB): stubs/win32.c
 	gcc -shared -fPIC -Wall -o $@ $<
 	ln -sf libuser32.so stubs/libshell32.so
-	ln -sf libuser32.so stubs/libKernel32.so

@@ -1,9 +1,9 @@
 /*
- * Stand-in for the Windows host (user32, shell32 and Kernel32), not a part of the library: it lets
+ * Stand-in for the Windows host (user32 and shell32), not a part of the library: it lets
  * NorroRel.Windows.Forms run under Mono on a machine without Windows. It holds only the calls that
  * the library makes. Its tray keeps the notification area's icons in memory and prints one line to
  * stderr for each change; balloons and posted messages are printed too. Built as libuser32.so,
- * with libshell32.so and libKernel32.so linked to it, so that all three share one state.
+ * with libshell32.so linked to it, so that both share one state.
  */
 #include <errno.h>
 #include <stdint.h>
@@ -161,6 +161,7 @@ static void printWide(const uint16_t *s)
 	}
 }
 
+/* A failure's last error goes in errno, which Mono saves for a SetLastError call. */
 int32_t SendMessage(void *hWnd, uint32_t msg, intptr_t wParam, const EDITBALLOONTIP *tip)
 {
 	if (msg != EM_SHOWBALLOONTIP) {
@@ -183,10 +184,4 @@ int32_t PostMessage(void *hWnd, int32_t msg, intptr_t wParam, intptr_t lParam)
 {
 	fprintf(stderr, "post %p message 0x%x\n", hWnd, msg);
 	return 1;
-}
-
-/* The thread's last error is errno, which Mono also saves after a SetLastError call. */
-intptr_t GetLastError(void)
-{
-	return errno;
 }
