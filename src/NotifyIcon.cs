@@ -203,7 +203,7 @@ namespace NorroRel.Windows.Forms
             this.notifyIconData.ID = 0;
             // Message number the shell sends to the handler window for mouse and balloon activity
             // on the icon.
-            this.notifyIconData.CallbackMessage = 2048;
+            this.notifyIconData.CallbackMessage = (int) Win32.WM.NOTIFYICONCALLBACK;
             this.notifyIconData.Version = 5;
         }
 
