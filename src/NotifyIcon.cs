@@ -287,7 +287,7 @@ namespace NorroRel.Windows.Forms
             notifyIconData.InfoTitle = title;
             // The BalloonIcon number goes to InfoFlags unchanged; None (0) shows no severity icon.
             notifyIconData.InfoFlags = (int)balloonIcon;
-            Win32.Shell_NotifyIcon((int)Win32.NIM.MODIFY, ref notifyIconData);
+            Win32.Shell_NotifyIcon(Win32.NIM.MODIFY, ref notifyIconData);
         }
 
         protected override void Dispose(bool disposing)
@@ -321,19 +321,19 @@ namespace NorroRel.Windows.Forms
                 if (taskbarCreated)
                 {
                     // modify the icon normally
-                    Win32.Shell_NotifyIcon((int)Win32.NIM.MODIFY, ref notifyIconData);
+                    Win32.Shell_NotifyIcon(Win32.NIM.MODIFY, ref notifyIconData);
                 }
                 else
                 {
                     // icon is not in the taskbar yet, so it must be added
                     taskbarCreated = true;
-                    Win32.Shell_NotifyIcon((int)Win32.NIM.ADD, ref notifyIconData);
+                    Win32.Shell_NotifyIcon(Win32.NIM.ADD, ref notifyIconData);
                 }
             }
             else if (taskbarCreated)
             {
                 taskbarCreated = false;
-                Win32.Shell_NotifyIcon((int)Win32.NIM.DELETE, ref notifyIconData);
+                Win32.Shell_NotifyIcon(Win32.NIM.DELETE, ref notifyIconData);
             }
         }
     }

@@ -110,7 +110,7 @@ namespace NorroRel.Windows.Forms
 				//debugging
 				if(!isSuccessAttempt)
 				{
-					IntPtr errorCode = (IntPtr) Marshal.GetLastWin32Error();
+					int errorCode = Marshal.GetLastWin32Error();
 					Trace.WriteLine(string.Format("ShowBalloon Error Code: {0}", errorCode));
 				}
 			}
