@@ -11,7 +11,7 @@ namespace NorroRel.Windows.Forms.Tests
 	/// </summary>
 	public class NotifyIconMessageHandlerTests
 	{
-		private const int CallbackMessage = 0x800;
+		private const int CallbackMessage = (int) Win32.WM.NOTIFYICONCALLBACK;
 
 		private static Form Handler(NotifyIcon notifyIcon)
 		{
